@@ -113,7 +113,7 @@ public class GameTests
         ToLevelTwo();
         foreach (var (framesOffTheEdge, jumps) in new[] { (5, true), (13, false) })
         {
-            Run(60);
+            Run(100);
             Run(62, RightArrow);
             Assert.True(Position.x > 4.0f);
             Run(framesOffTheEdge, RightArrow);
@@ -121,14 +121,12 @@ public class GameTests
             Run(1, UpArrow, RightArrow);
             Assert.Equal(jumps, Sounds().Contains("JumpSound"));
             Assert.NotNull(Player);
-            Run(60);
         }
     }
 
     [Fact]
     public void KeysChangeForm()
     {
-        var effects = Object.FindObjectOfType<ParticlesGoByeBye>();
         Run(1, Keypad2);
         Assert.Equal(PaperguyLogic.Papermode.Parachute, Player.CurrentPapermode);
         Assert.Contains("TransformSound", Sounds());

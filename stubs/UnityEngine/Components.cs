@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, UpArrow, RightArrow, LeftArrow, Alpha1, Alpha2, Alpha3, Alpha4, Keypad1, Keypad2, Keypad3, Keypad4, R, Escape
+        UpArrow, RightArrow, LeftArrow, Alpha1, Alpha2, Alpha3, Alpha4, Keypad1, Keypad2, Keypad3, Keypad4, R, Escape
     }
 
     public static class Input

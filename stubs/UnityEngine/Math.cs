@@ -85,14 +85,11 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Rad2Deg = 180.0f / MathF.PI;
-        public const float Deg2Rad = MathF.PI / 180.0f;
 
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Abs(float f) => Math.Abs(f);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Clamp01(float value) => Clamp(value, 0.0f, 1.0f);
-        public static float Cos(float f) => MathF.Cos(f);
-        public static float Sin(float f) => MathF.Sin(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 

@@ -24,14 +24,13 @@ namespace UnityEngine
         {
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var copy = GameObject.Copy(original as GameObject ?? (original as Component).gameObject, map);
-            foreach (var component in map.Values.OfType<Component>().ToList())
+            foreach (var component in map.Values.OfType<Component>())
             {
                 component.Remap(map);
             }
-            copy.transform.parentTransform = null;
             copy.transform.position = position;
             copy.transform.rotation = rotation;
-            foreach (var behaviour in map.Values.OfType<Behaviour>().ToList())
+            foreach (var behaviour in map.Values.OfType<Behaviour>())
             {
                 behaviour.Send("Awake");
             }
@@ -185,7 +184,7 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Vector3 right => new Vector3(Mathf.Cos(rotation.angle * Mathf.Deg2Rad), Mathf.Sin(rotation.angle * Mathf.Deg2Rad), 0.0f);
+        public Vector3 right => new Vector3(System.MathF.Cos(rotation.angle / Mathf.Rad2Deg), System.MathF.Sin(rotation.angle / Mathf.Rad2Deg), 0.0f);
 
         /// <summary>
         /// Keeps the world position.
