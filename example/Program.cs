@@ -11,7 +11,7 @@ string line;
 while (!Application.hasQuit && (line = Console.ReadLine()) != null)
 {
     var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-    var keys = new KeyCode[words.Length];
+    var keys = new KeyCode[Math.Max(words.Length - 1, 0)];
     if (words.Length == 0 || !int.TryParse(words[0], out int frames) || words.Skip(1).Select((w, i) => Enum.TryParse(w, out keys[i])).Contains(false))
     {
         Console.WriteLine("skipped, not <frames> [KeyCode ...]: " + line);
