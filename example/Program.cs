@@ -12,7 +12,7 @@ while (!Application.hasQuit && (line = Console.ReadLine()) != null)
 {
     var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     var keys = new KeyCode[Math.Max(words.Length - 1, 0)];
-    if (words.Length == 0 || !int.TryParse(words[0], out int frames) || words.Skip(1).Select((w, i) => Enum.TryParse(w, out keys[i])).Contains(false))
+    if (words.Length == 0 || !int.TryParse(words[0], out int frames) || words.Skip(1).Select((w, i) => Enum.IsDefined(typeof(KeyCode), w) && Enum.TryParse(w, out keys[i])).Contains(false))
     {
         Console.WriteLine("skipped, not <frames> [KeyCode ...]: " + line);
         continue;
