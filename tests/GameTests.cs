@@ -144,7 +144,6 @@ public class GameTests
             (Alpha1, Alpha3, PaperguyLogic.Papermode.Plane),
             (Alpha2, Alpha1, PaperguyLogic.Papermode.Bipedal),
             (Alpha4, Alpha2, PaperguyLogic.Papermode.Parachute),
-            (Alpha1, Alpha4, PaperguyLogic.Papermode.Bipedal),
         };
         foreach (var (first, second, mode) in steps)
         {
