@@ -55,6 +55,10 @@ namespace UnityEngine
         /// </summary>
         private bool Move(Vector2 delta)
         {
+            if (delta.x == 0.0f && delta.y == 0.0f)
+            {
+                return false;
+            }
             transform.position += (Vector3)delta;
             var solids = Physics2D.Colliders().Where(c => !c.isTrigger).ToList();
             bool stopped = false;
@@ -63,7 +67,7 @@ namespace UnityEngine
                 foreach (var other in solids.Where(c => c.attachedRigidbody != this))
                 {
                     var (a, b) = (own.Box, other.Box);
-                    if ((delta.x != 0.0f || delta.y != 0.0f) && Physics2D.Overlap(a, b))
+                    if (Physics2D.Overlap(a, b))
                     {
                         transform.position += (Vector3)(delta.x > 0.0f ? new Vector2(b.min.x - a.max.x, 0.0f)
                             : delta.x < 0.0f ? new Vector2(b.max.x - a.min.x, 0.0f)
