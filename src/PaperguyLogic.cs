@@ -77,10 +77,7 @@ public class PaperguyLogic : MonoBehaviour {
         var water = _collider.GetComponent<WaterLogic>();
         if (water != null)
         {
-            if (CurrentPapermode == Papermode.Boat)
-            {
-                m_boatGrounded = false;
-            }
+            m_boatGrounded = false;
         }
     }
 
@@ -296,6 +293,7 @@ public class PaperguyLogic : MonoBehaviour {
 
         m_planeFall = 0.0f;
         m_planeFallVelocity = 0.0f;
+        m_grounded = false;
 
         // Lifted half a unit so the new collider does not start inside the ground.
         transform.position += Vector3.up * 0.5f;
@@ -326,6 +324,7 @@ public class PaperguyLogic : MonoBehaviour {
         transform.rotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
 
         transform.position += Vector3.up * 0.5f;
+        m_grounded = false;
 
         Instantiate(FormChangePrefab, transform.position, Quaternion.identity);
 

@@ -200,7 +200,14 @@ public class GameTests
         Run(20, LeftArrow);
         Assert.True(Position.x < x - 0.5f);
         Run(20);
+        Run(1, Alpha3);
+        Run(10, RightArrow);
+        Run(1, Alpha4);
+        Assert.True(Position.y > -1.0f);
         Sounds();
+        Run(1, UpArrow);
+        Assert.DoesNotContain("JumpSound", Sounds());
+        Run(60);
         Run(1, UpArrow);
         Run(10);
         Assert.Contains("JumpSound", Sounds());
