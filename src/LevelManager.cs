@@ -73,7 +73,7 @@ public class LevelManager : MonoBehaviour {
         Camera.main.GetComponent<Followey>().Reset();
 
         var levelObj = Resources.Load<GameObject>("Levels/" + Levels[_levelIndex].Map);
-        m_currentLevel = Instantiate(levelObj, Vector3.zero, Quaternion.identity) as GameObject;
+        m_currentLevel = Instantiate(levelObj, Vector3.zero, Quaternion.identity);
         m_currentLevel.transform.parent = transform;
         // Restarts the title fade for each load, including restarts.
         m_titleTimer = 0.0f;
