@@ -321,7 +321,7 @@ public class PaperguyLogic : MonoBehaviour {
 
         m_animation.SetInteger("Animation", 3);
 
-        transform.rotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
+        transform.rotation = Quaternion.identity;
 
         transform.position += Vector3.up * 0.5f;
         m_grounded = false;
@@ -350,7 +350,7 @@ public class PaperguyLogic : MonoBehaviour {
 
         m_animation.SetInteger("Animation", 4);
 
-        transform.rotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
+        transform.rotation = Quaternion.identity;
 
         m_rigidBody.mass = 1.0f;
         m_rigidBody.gravityScale = 1.0f;
