@@ -32,7 +32,7 @@ public class PaperguyLogic : MonoBehaviour {
     private float m_walkVelocity;
     private float m_coyoteTime;
 
-    private Animator m_animation;
+    private Animator m_animator;
     private SpriteRenderer m_spriteRenderer;
 
     public Papermode CurrentPapermode;
@@ -40,7 +40,7 @@ public class PaperguyLogic : MonoBehaviour {
 	private void Start () {
         m_coyoteTime = 0.0f;
         m_rigidBody = GetComponent<Rigidbody2D>();
-        m_animation = GetComponent<Animator>();
+        m_animator = GetComponent<Animator>();
         m_spriteRenderer = GetComponent<SpriteRenderer>();
         m_grounded = false;
         // Forced to an unused mode so the bipedal setup below runs fully.
@@ -232,7 +232,7 @@ public class PaperguyLogic : MonoBehaviour {
 
         m_velocity.x = velocity;
 
-        m_animation.SetInteger("Animation", m_velocity.x != 0.0f ? 1 : 0);
+        m_animator.SetInteger("Animation", m_velocity.x != 0.0f ? 1 : 0);
         m_rigidBody.velocity = m_velocity;
         m_rigidBody.mass = 1.0f;
     }
@@ -319,7 +319,7 @@ public class PaperguyLogic : MonoBehaviour {
         CurrentPapermode = Papermode.Parachute;
         RefreshColliders();
 
-        m_animation.SetInteger("Animation", 3);
+        m_animator.SetInteger("Animation", 3);
 
         transform.rotation = Quaternion.identity;
 
@@ -348,7 +348,7 @@ public class PaperguyLogic : MonoBehaviour {
 
         Instantiate(FormChangePrefab, transform.position, Quaternion.identity);
 
-        m_animation.SetInteger("Animation", 4);
+        m_animator.SetInteger("Animation", 4);
 
         transform.rotation = Quaternion.identity;
 
@@ -362,7 +362,7 @@ public class PaperguyLogic : MonoBehaviour {
     private void UpdateBoat()
     {
         m_velocity = m_rigidBody.velocity;
-        m_animation.SetInteger("Animation", 4);
+        m_animator.SetInteger("Animation", 4);
 
         float velocity = m_velocity.x;
 
@@ -475,7 +475,7 @@ public class PaperguyLogic : MonoBehaviour {
         m_rigidBody.angularVelocity = angVelocity;
         m_rigidBody.velocity = m_velocity;
 
-        m_animation.SetInteger("Animation", 2);
+        m_animator.SetInteger("Animation", 2);
 
         // These values are set every frame, so they override anything set at the change into plane
         // form.
