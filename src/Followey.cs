@@ -46,12 +46,9 @@ public class Followey : MonoBehaviour {
         {
             // Pulled back 10 units along z so the camera sits in front of the 2D scene.
             m_position = m_target.position + Vector3.back * 10.0f;
-            var currentPosition = transform.position;
 
             // SmoothDamp eases toward the target over about half a second instead of snapping.
-            currentPosition = Vector3.SmoothDamp(currentPosition, m_position, ref m_velocity, 0.5f);
-
-            transform.position = currentPosition;
+            transform.position = Vector3.SmoothDamp(transform.position, m_position, ref m_velocity, 0.5f);
         }
 	}
 }
