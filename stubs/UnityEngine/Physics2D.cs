@@ -179,13 +179,14 @@ namespace UnityEngine
         {
             GameObject.Live<Rigidbody2D>().ForEach(body => body.Step());
             var colliders = Colliders();
+            var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
             var touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    Rigidbody2D bodyA = bodies[i], bodyB = bodies[j];
                     if ((a.isTrigger || b.isTrigger) && (bodyA != null || bodyB != null) && bodyA != bodyB && Overlap(a.Box, b.Box))
                     {
                         touching.Add((a, b));
